@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using DorviLix.PCL;
+using Xamarin.Forms;
+using DorviLix.PCL.Notes;
+namespace ZalneDorForms
+{
+    /// <summary>
+    /// Class to control the array of buttons used in question input.
+    /// </summary>
+    internal class StaveInputController
+    {
+        public Dictionary<string, Button> Inputs;
+
+        public bool IsActive;
+        public Accidental ActiveInputAccidental;
+
+        public Note SelectedNote { get; private set; }
+
+        /// <summary>
+        /// The alpha byte comes first in the hex, so the idle colour is partly transparent. The
+        /// highlight is fully opaque.
+        /// </summary>
+        private Color buttonColor = Color.FromHex("#66008080");
+        private Color buttonHighlightColor = Color.FromHex("#FF00CCCC");
+
+        public StaveInputController()
+        {
+        }
+
+        public delegate void InputDetectHandler(string str);
+
+        public event InputDetectHandler NoteProcessed;
+
+        /// <summary>
+        /// Ignored while IsActive is false. Inputs must contain "S" and "L" entries, or an indexer
+        /// lookup throws.
+        /// </summary>
+        public void ProcessInput(string inputData)
+        {
+            if (!IsActive)
+                return;
+
+            // "L" and "S" toggle flat and sharp. Pressing the active one again returns to natural.
+            // Pressing the other one switches over, so at most one accidental button is
+            // highlighted at a time.
+            if (inputData == "L" || inputData == "S")
+            {
+                if (ActiveInputAccidental == Accidental.Flat)
+                {
+                    ActiveInputAccidental = Accidental.Natural;
+                    DeactivateAccidental(Inputs["L"]);
+                    if (inputData == "S")
+                    {
+                        ActivateAccidental(Inputs["S"]);
+                        ActiveInputAccidental = Accidental.Sharp;
+                        return;
+                    }
+                }
+                else if (ActiveInputAccidental == Accidental.Sharp)
+                {
+                    ActiveInputAccidental = Accidental.Natural;
+                    DeactivateAccidental(Inputs["S"]);
+                    if (inputData == "L")
+                    {
+                        ActivateAccidental(Inputs["L"]);
+                        ActiveInputAccidental = Accidental.Flat;
+                        return;
+                    }
+                }
+                else
+                {
+                    // Reached only from natural, where inputData is "L" or "S".
+                    ActiveInputAccidental = NoteUtility.ConvertStringToAccidental(inputData);
+                    ActivateAccidental(Inputs[inputData]);
+                    return;
+                }
+            }
+            else if (Inputs.Keys.Contains(inputData))
+            {
+                // Both accidental buttons are reset before reporting, so the accidental applies to
+                // one note only.
+                DeactivateAccidental(Inputs["S"]);
+                DeactivateAccidental(Inputs["L"]);
+                if (NoteProcessed != null)
+                    NoteProcessed(inputData + NoteUtility.ConvertAccidentalToString(ActiveInputAccidental));
+                ActiveInputAccidental = Accidental.Natural;
+            }
+        }
+
+        private void ActivateAccidental(Button button)
+        {
+            button.BackgroundColor = buttonHighlightColor;
+        }
+
+        private void DeactivateAccidental(Button button)
+        {
+            button.BackgroundColor = buttonColor;
+        }
+    }
+}
