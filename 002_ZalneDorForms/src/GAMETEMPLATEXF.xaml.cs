@@ -68,9 +68,9 @@ namespace ZalneDorForms
 
             InitializeComponent();
 
-            // Runs before the controller and the game exist; the TITLE case only touches XAML
+            // Runs before the controller and the game exist; the Pregame case only touches XAML
             // elements, so this is safe to call this early.
-            ViewStateChanged(ViewStates.TITLE);
+            ViewStateChanged(ViewStates.Pregame);
 
             controller = new StaveInputController();
             controller.NoteProcessed += NoteProcessedHandler;
@@ -226,7 +226,7 @@ namespace ZalneDorForms
 
             switch (viewState)
             {
-                case ViewStates.TITLE:
+                case ViewStates.Pregame:
 
                     screencover.IsVisible = true;
                     startButton.IsVisible = true;
@@ -236,7 +236,7 @@ namespace ZalneDorForms
 
                     break;
 
-                case ViewStates.STARTING:
+                case ViewStates.Countdown:
 
                     screencover.IsVisible = true;
                     startButton.IsVisible = false;
@@ -247,7 +247,7 @@ namespace ZalneDorForms
                     // countdown code
                     int countdownTick = 3;
                     ui_countdowntext.Text = "3";
-                    AudioTriggered(EnsembleSoundEffect.SE_COUNT_1);
+                    AudioTriggered(EnsembleSoundEffect.CountdownLow);
                     Device.StartTimer(TimeSpan.FromSeconds(1), () =>
                     {
                         // Stops the countdown if the page has closed, so Continue is never called
@@ -266,12 +266,12 @@ namespace ZalneDorForms
                         {
                             if (countdownTick == 0)
                             {
-                                AudioTriggered(EnsembleSoundEffect.SE_BELL);
+                                AudioTriggered(EnsembleSoundEffect.CountdownHigh);
                                 ui_countdowntext.Text = "GO";
                             }
                             else if (countdownTick > 0)
                             {
-                                AudioTriggered(EnsembleSoundEffect.SE_COUNT_1);
+                                AudioTriggered(EnsembleSoundEffect.CountdownLow);
                                 ui_countdowntext.Text = countdownTick.ToString();
                             }
                         });
@@ -294,7 +294,7 @@ namespace ZalneDorForms
 
                     break;
 
-                case ViewStates.PLAYING:
+                case ViewStates.GameDefault:
 
                     screencover.IsVisible = false;
                     startButton.IsVisible = false;
@@ -304,7 +304,7 @@ namespace ZalneDorForms
 
                     break;
 
-                case ViewStates.PAUSED:
+                case ViewStates.GameChallenge:
 
                     screencover.IsVisible = false;
                     startButton.IsVisible = false;
@@ -314,7 +314,7 @@ namespace ZalneDorForms
 
                     break;
 
-                case ViewStates.POSTGAME:
+                case ViewStates.Postgame:
 
                     ui_finalscore.Text = $"FINAL SCORE: {staveshooter.GetFinalScore()}";
 

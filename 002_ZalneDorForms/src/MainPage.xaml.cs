@@ -160,11 +160,11 @@ namespace ZalneDorForms
             // stands for.
             currentDifficulty = (DorviLix.PCL.Core.DifficultyLevel)AppSettings.GetValueOrDefault("STAVEDIFFICULTY", 0);
 
-            if (currentDifficulty == DorviLix.PCL.Core.DifficultyLevel.LEVEL1)
+            if (currentDifficulty == DorviLix.PCL.Core.DifficultyLevel.Basic)
                 DiffButton_Clicked(ui_diff1, null);
-            else if (currentDifficulty == DorviLix.PCL.Core.DifficultyLevel.LEVEL2)
+            else if (currentDifficulty == DorviLix.PCL.Core.DifficultyLevel.Intermediate)
                 DiffButton_Clicked(ui_diff2, null);
-            else if (currentDifficulty == DorviLix.PCL.Core.DifficultyLevel.LEVEL3)
+            else if (currentDifficulty == DorviLix.PCL.Core.DifficultyLevel.Expert)
                 DiffButton_Clicked(ui_diff3, null);
 
         }
@@ -201,13 +201,13 @@ namespace ZalneDorForms
 
             //add clefs to list and save settings
             if (IsToggled(ui_clefTreble))
-            { settings.Clefs.Add(Clefs.TREBLE); clefSettings += "T"; }
+            { settings.Clefs.Add(Clefs.Treble); clefSettings += "T"; }
             if (IsToggled(ui_clefBass))
-            { settings.Clefs.Add(Clefs.BASS); clefSettings += "B"; }
+            { settings.Clefs.Add(Clefs.Bass); clefSettings += "B"; }
             if (IsToggled(ui_clefAlto))
-            { settings.Clefs.Add(Clefs.ALTO); clefSettings += "A"; }
+            { settings.Clefs.Add(Clefs.Alto); clefSettings += "A"; }
             if (IsToggled(ui_clefTenor))
-            { settings.Clefs.Add(Clefs.TENOR); clefSettings += "N"; }
+            { settings.Clefs.Add(Clefs.Tenor); clefSettings += "N"; }
 
             // The clef string lists the chosen clefs in a fixed order, for example treble and alto
             // give "TA". No clef gives "".

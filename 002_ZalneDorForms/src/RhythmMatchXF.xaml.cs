@@ -68,7 +68,7 @@ namespace ZalneDorForms
 				{"3",ui_rhythm3 },
 				{"4",ui_rhythm4 },
 			};
-			ViewStateChanged(ViewStates.Begin);
+			ViewStateChanged(ViewStates.Pregame);
 
 			colours = new Dictionary<ThemeColour, Color>
 			{
@@ -205,7 +205,7 @@ namespace ZalneDorForms
 
 			switch (viewState)
 			{
-				case ViewStates.Begin:
+				case ViewStates.Pregame:
 					screencover.IsVisible = true;
 					startButton.IsVisible = true;
 					ui_countdowntext.IsVisible = false;
@@ -227,7 +227,7 @@ namespace ZalneDorForms
 					// start.
 					int countdownTick = 3;
 					ui_countdowntext.Text = "3";
-					AudioTriggered(EnsembleSoundEffect.HIGH_TICK);
+					AudioTriggered(EnsembleSoundEffect.CountdownLow);
 					Device.StartTimer(TimeSpan.FromSeconds(1), () =>
 					{
 						// killGame is set when the page disappears. Returning false ends the timer
@@ -239,12 +239,12 @@ namespace ZalneDorForms
 					   {
 						   if (countdownTick == 0)
 						   {
-							   AudioTriggered(EnsembleSoundEffect.HIGH_PITCH);
+							   AudioTriggered(EnsembleSoundEffect.CountdownHigh);
 							   ui_countdowntext.Text = "GO";
 						   }
 						   else if (countdownTick > 0)
 						   {
-							   AudioTriggered(EnsembleSoundEffect.HIGH_TICK);
+							   AudioTriggered(EnsembleSoundEffect.CountdownLow);
 							   ui_countdowntext.Text = countdownTick.ToString();
 						   }
 
@@ -263,7 +263,7 @@ namespace ZalneDorForms
 
 					break;
 
-				case ViewStates.Practice:
+				case ViewStates.GameDefault:
 					screencover.IsVisible = false;
 					startButton.IsVisible = false;
 					ui_countdowntext.IsVisible = false;
@@ -271,7 +271,7 @@ namespace ZalneDorForms
 					ui_postgame.IsVisible = false;
 					break;
 
-				case ViewStates.Challenge:
+				case ViewStates.GameChallenge:
 					screencover.IsVisible = false;
 					startButton.IsVisible = false;
 					ui_countdowntext.IsVisible = false;
@@ -280,7 +280,7 @@ namespace ZalneDorForms
 
 					break;
 
-                case ViewStates.Score:
+                case ViewStates.Postgame:
 
                     ui_finalscore.Text = String.Format("FINAL SCORE: {0}", rhythmmatch.GetFinalScore());
 

@@ -42,14 +42,14 @@ namespace ZalneDorForms
             if (!IsActive)
                 return;
 
-            // "L" and "S" toggle flat and sharp. Pressing the active one again returns to natural.
-            // Pressing the other one switches over, so at most one accidental button is
-            // highlighted at a time.
+            // "L" and "S" toggle flat and sharp. Pressing the active one again returns to no
+            // accidental. Pressing the other one switches over, so at most one accidental button
+            // is highlighted at a time.
             if (inputData == "L" || inputData == "S")
             {
                 if (ActiveInputAccidental == Accidental.Flat)
                 {
-                    ActiveInputAccidental = Accidental.Natural;
+                    ActiveInputAccidental = Accidental.None;
                     DeactivateAccidental(Inputs["L"]);
                     if (inputData == "S")
                     {
@@ -60,7 +60,7 @@ namespace ZalneDorForms
                 }
                 else if (ActiveInputAccidental == Accidental.Sharp)
                 {
-                    ActiveInputAccidental = Accidental.Natural;
+                    ActiveInputAccidental = Accidental.None;
                     DeactivateAccidental(Inputs["S"]);
                     if (inputData == "L")
                     {
@@ -71,7 +71,7 @@ namespace ZalneDorForms
                 }
                 else
                 {
-                    // Reached only from natural, where inputData is "L" or "S".
+                    // Reached only with no accidental active, where inputData is "L" or "S".
                     ActiveInputAccidental = NoteUtility.ConvertStringToAccidental(inputData);
                     ActivateAccidental(Inputs[inputData]);
                     return;
@@ -85,7 +85,7 @@ namespace ZalneDorForms
                 DeactivateAccidental(Inputs["L"]);
                 if (NoteProcessed != null)
                     NoteProcessed(inputData + NoteUtility.ConvertAccidentalToString(ActiveInputAccidental));
-                ActiveInputAccidental = Accidental.Natural;
+                ActiveInputAccidental = Accidental.None;
             }
         }
 

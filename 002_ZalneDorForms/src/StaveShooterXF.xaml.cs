@@ -72,7 +72,7 @@ namespace ZalneDorForms
             InitializeComponent();
             
             //Show a pre-game screen asking the player to press START.
-            this.ViewStateChanged(ViewStates.pregame);
+            this.ViewStateChanged(ViewStates.Pregame);
 
             controller = new StaveInputController();
             controller.NoteProcessed += this.NoteProcessedHandler;
@@ -252,14 +252,14 @@ namespace ZalneDorForms
 
             switch (viewState)
             {
-                case ViewStates.pregame:
+                case ViewStates.Pregame:
                     this.screencover.IsVisible = true;
                     this.startButton.IsVisible = true;
                     this.ui_countdowntext.IsVisible = false;
                     this.ui_postgame.IsVisible = false;
                     this.soundButton.IsVisible = true;
                     break;
-                case ViewStates.countdown:
+                case ViewStates.Countdown:
                     this.screencover.IsVisible = true;
                     this.startButton.IsVisible = false;
                     this.ui_countdowntext.IsVisible = true;
@@ -271,7 +271,7 @@ namespace ZalneDorForms
 
                     //Show "3"
                     this.ui_countdowntext.Text = countdownTick.ToString();
-                    this.AudioTriggered(EnsembleSoundEffect.Beep);
+                    this.AudioTriggered(EnsembleSoundEffect.CountdownLow);
 
                     // The countdown runs one tick per second: "3" at once, then "2", "1", "GO",
                     // and on the fourth tick the game continues. That is about four seconds in
@@ -291,12 +291,12 @@ namespace ZalneDorForms
                         {
                             if (countdownTick == 0)
                             {
-                                this.AudioTriggered(EnsembleSoundEffect.CountdownEnd);
+                                this.AudioTriggered(EnsembleSoundEffect.CountdownHigh);
                                 ui_countdowntext.Text = "GO";
                             }
                             else if (countdownTick > 0)
                             {
-                                this.AudioTriggered(EnsembleSoundEffect.Beep);
+                                this.AudioTriggered(EnsembleSoundEffect.CountdownLow);
                                 ui_countdowntext.Text = countdownTick.ToString();
                             }
                         });
@@ -317,21 +317,21 @@ namespace ZalneDorForms
                     });
 
                     break;
-                case ViewStates.playing:
+                case ViewStates.GameDefault:
                     this.screencover.IsVisible = false;
                     this.startButton.IsVisible = false;
                     this.ui_countdowntext.IsVisible = false;
                     this.soundButton.IsVisible = false;
                     this.ui_postgame.IsVisible = false;
                     break;
-                case ViewStates.waitingToResume:
+                case ViewStates.GameChallenge:
                     this.screencover.IsVisible = false;
                     this.startButton.IsVisible = false;
                     this.ui_countdowntext.IsVisible = false;
                     this.soundButton.IsVisible = false;
                     this.ui_postgame.IsVisible = false;
                     break;
-                case ViewStates.gamefinished:
+                case ViewStates.Postgame:
                     this.ui_finalscore.Text = string.Format("FINAL SCORE: {0}", this.staveshooter.GetFinalScore());
 
                     //For practice mode, show an informative message

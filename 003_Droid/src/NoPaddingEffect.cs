@@ -2,7 +2,7 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
-[assembly: ResolutionGroupName("Microsoft")]
+[assembly: ResolutionGroupName("EnsembleXamarin")]
 [assembly: ExportEffect(typeof(NoPaddingEffect), nameof(NoPaddingEffect))]
 
 public class NoPaddingEffect : PlatformEffect

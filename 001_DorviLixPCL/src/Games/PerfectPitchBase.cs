@@ -92,6 +92,7 @@ namespace DorviLix.PCL.Games
             }
 
             stopwatch = new Stopwatch();
+            scoreManager = new ScoreManager();
             
 
                 NotationChanged?.Invoke("");

@@ -3,8 +3,6 @@ using System.Linq;
 
 namespace DorviLix.PCL.Notes
 {
-	public enum Clefs { Treble, Bass, Alto, Tenor }
-
 	/// <summary>
 	/// Clef range spans 13 stave positions, from two steps below the first line to ten above it.
 	/// </summary>

@@ -2,8 +2,6 @@ using System;
 
 namespace DorviLix.PCL.Notes
 {
-	public enum StaveEventType { Clef, Note, Key }
-
 	/// <summary>
 	/// One entry in a stave sequence; Type tells which subclass to cast to.
 	/// </summary>

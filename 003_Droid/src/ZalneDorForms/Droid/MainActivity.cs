@@ -329,20 +329,16 @@ namespace ZalneDorForms.Droid
                 return;
             switch (sound)
             {
-                case DorviLix.PCL.Games.EnsembleSoundEffect.ListenerCountdown:
-                    // The listener countdown reuses the high-note sound.
-                    highPing.Start();
-                    break;
                 case DorviLix.PCL.Games.EnsembleSoundEffect.Incorrect:
                     incorrect.Start();
                     break;
                 case DorviLix.PCL.Games.EnsembleSoundEffect.GameOver:
                     gameOver.Start();
                     break;
-                case DorviLix.PCL.Games.EnsembleSoundEffect.HighNote:
+                case DorviLix.PCL.Games.EnsembleSoundEffect.CountdownHigh:
                     highPing.Start();
                     break;
-                case DorviLix.PCL.Games.EnsembleSoundEffect.LowNote:
+                case DorviLix.PCL.Games.EnsembleSoundEffect.CountdownLow:
                     lowPing.Start();
                     break;
                 default:
