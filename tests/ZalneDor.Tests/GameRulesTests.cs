@@ -10,18 +10,18 @@ using Xunit;
 namespace ZalneDor.Tests
 {
     /// <summary>
-    /// A sound service that records what it is asked to play.
+    /// A sound service that only keeps whether sound is on; the engines raise their sounds as
+    /// events.
     /// </summary>
-    class RecordingSoundService : ISoundEffectAudioService
+    class SoundSwitch : ISoundEffectAudioService
     {
-        public readonly List<EnsembleSoundEffect> Played = new List<EnsembleSoundEffect>();
         public bool Enabled;
 
         public void SetSound(bool isEnabled) { Enabled = isEnabled; }
 
         public void Initialise() { }
 
-        public void PlaySound(EnsembleSoundEffect soundEffect) { Played.Add(soundEffect); }
+        public void PlaySound(EnsembleSoundEffect soundEffect) { }
 
         public void Kill() { }
     }
@@ -66,7 +66,7 @@ namespace ZalneDor.Tests
         [Fact]
         public void PerfectPitchTimesOutAfterStarting()
         {
-            var sounds = new RecordingSoundService();
+            var sounds = new SoundSwitch();
             var game = new PerfectPitchBase(sounds);
             var feedback = new List<List<InputPair>>();
             var played = new List<EnsembleSoundEffect>();

@@ -174,8 +174,9 @@ namespace DorviLix.PCL.Games
                 new StaveInputPair(currentNote, true)
             };
 
-            // A null userNote comes from a timeout, so no wrong-answer pair is added.
-            if (userNote != null)
+            // A null userNote comes from a timeout, so no wrong-answer pair is added. Note's !=
+            // operator calls two nulls unequal, so the test is made on object.
+            if ((object)userNote != null)
             {
                 checklist.Add(new StaveInputPair(userNote, false));
             }
