@@ -130,6 +130,8 @@ namespace AndroidDevice
                     said = name + " is hidden: no tap";
                 else if (!IsEnabled(target))
                     said = name + " is disabled: no tap";
+                else if (TopmostAt(elements, Centre(target)) is Element cover && cover != target)
+                    said = name + " is covered by " + (names.TryGetValue(cover, out string c) ? c : cover.GetType().Name) + ": no tap";
                 else if (target is Button button)
                     button.SendClicked();
                 else if (target is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
@@ -218,6 +220,49 @@ namespace AndroidDevice
                 foreach (var descendant in Descendants(child))
                     yield return descendant;
             }
+        }
+
+        /// <summary>
+        /// The element that a finger at point touches: the last shown one in tree order, so the
+        /// one drawn on top, that takes touches there.
+        /// </summary>
+        static Element TopmostAt(List<Element> elements, Point point)
+        {
+            return elements.LastOrDefault(e => IsShown(e) && TakesTouches(e) && ScreenBounds((VisualElement)e).Contains(point));
+        }
+
+        /// <summary>
+        /// Buttons, views with gestures, boxes and panels with a background take touches; text
+        /// and bare layouts let them through to what lies below.
+        /// </summary>
+        static bool TakesTouches(Element element)
+        {
+            if (!(element is VisualElement visual) || visual.InputTransparent)
+                return false;
+            if (element is Button || element is BoxView)
+                return true;
+            if (element is View view && view.GestureRecognizers.Count > 0)
+                return true;
+            return element is Layout && visual.BackgroundColor != Color.Default;
+        }
+
+        static Point Centre(Element element)
+        {
+            return ScreenBounds((VisualElement)element).Center;
+        }
+
+        /// <summary>
+        /// Where the element is drawn on the screen, its translation included.
+        /// </summary>
+        static Rectangle ScreenBounds(VisualElement element)
+        {
+            double x = 0, y = 0;
+            for (Element e = element; e is VisualElement visual; e = e.Parent)
+            {
+                x += visual.X + visual.TranslationX;
+                y += visual.Y + visual.TranslationY;
+            }
+            return new Rectangle(x, y, element.Width, element.Height);
         }
 
         static string TextOf(Element element)

@@ -54,9 +54,16 @@ namespace Xamarin.Forms.Platform.Android
 
         void Show(Page page)
         {
-            page.Layout(new Rectangle(Point.Zero, Forms.ScreenSize));
+            // Each element gets its native view, and with it a size and a place on the screen.
             foreach (var element in Descendants(page))
+            {
                 element.EffectControlProvider = new Renderer(element);
+                if (element is VisualElement visual)
+                    visual.IsPlatformEnabled = true;
+            }
+            page.Layout(new Rectangle(Point.Zero, Forms.ScreenSize));
+            if (page is NavigationPage navigationPage)
+                navigationPage.CurrentPage.Layout(new Rectangle(Point.Zero, Forms.ScreenSize));
             page.SendAppearing();
         }
 

@@ -62,8 +62,15 @@ namespace Android.OS
         public void Post(Action action)
         {
             Interlocked.Increment(ref pending);
-            if (!queue.TryAdd(action))
+            try
+            {
+                queue.Add(action);
+            }
+            catch (InvalidOperationException)
+            {
+                // The thread has stopped: work posted after that is dropped.
                 Interlocked.Decrement(ref pending);
+            }
         }
 
         /// <summary>
