@@ -206,6 +206,10 @@ namespace ZalneDor.Tests
 
                 Assert.Contains("\u266a playing rhythm_match.wav", app.Output);
                 Assert.Contains("Button ui_audiocontrol: PLAYING", screen);
+                // The answer buttons get the app's effect, which trims their native padding.
+                var page = ((Xamarin.Forms.NavigationPage)Xamarin.Forms.Application.Current.MainPage).CurrentPage;
+                var effect = Assert.IsType<NoPaddingEffect>(Assert.Single(((Xamarin.Forms.Button)page.FindByName("ui_rhythm4")).Effects));
+                Assert.Equal(16, effect.Control.PaddingLeft);
                 Assert.Equal(4, Enumerable.Range(1, 4).Select(i => RunningApp.ButtonText(screen, "ui_rhythm" + i)).Distinct().Count());
 
                 app.Tap("ui_rhythm1");

@@ -56,11 +56,16 @@ namespace Android.Media
                 if (positionSeconds >= lengthSeconds)
                     positionSeconds = 0;
                 Console.WriteLine("\u266a playing {0} ({1:0.00} s)", Path.GetFileName(source), lengthSeconds);
-                playing = Stopwatch.StartNew();
-                int play = ++playCount;
-                double remaining = lengthSeconds - positionSeconds;
-                completionTimer = new Timer(_ => Complete(play), null, TimeSpan.FromSeconds(remaining), Timeout.InfiniteTimeSpan);
+                Play();
             }
+        }
+
+        void Play()
+        {
+            playing = Stopwatch.StartNew();
+            int play = ++playCount;
+            double remaining = lengthSeconds - positionSeconds;
+            completionTimer = new Timer(_ => Complete(play), null, TimeSpan.FromSeconds(remaining), Timeout.InfiniteTimeSpan);
         }
 
         public void Pause()
@@ -85,7 +90,7 @@ namespace Android.Media
                 Halt();
                 positionSeconds = Math.Min(msec / 1000.0, lengthSeconds);
                 if (wasPlaying)
-                    Start();
+                    Play();
             }
         }
 
