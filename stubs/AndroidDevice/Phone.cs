@@ -130,14 +130,8 @@ namespace AndroidDevice
                     said = name + " is hidden: no tap";
                 else if (!IsEnabled(target))
                     said = name + " is disabled: no tap";
-                else if (TopmostAt(elements, Centre(target)) is Element cover && cover != target)
-                    said = name + " is covered by " + (names.TryGetValue(cover, out string c) ? c : cover.GetType().Name) + ": no tap";
-                else if (target is Button button)
-                    button.SendClicked();
-                else if (target is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
-                    view.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(view);
                 else
-                    said = name + " takes no tap";
+                    said = Touch(elements, names, target, name);
             });
             Settle();
             return said;
@@ -220,6 +214,28 @@ namespace AndroidDevice
                 foreach (var descendant in Descendants(child))
                     yield return descendant;
             }
+        }
+
+        /// <summary>
+        /// Touches the screen at the centre of target. What takes touches there gets the tap: the
+        /// target, or the element it lies in, such as a tappable panel around a label.
+        /// </summary>
+        static string Touch(List<Element> elements, Dictionary<Element, string> names, Element target, string name)
+        {
+            Element touched = TopmostAt(elements, Centre(target));
+            bool inTouched = false;
+            for (Element e = target; e != null; e = e.Parent)
+                inTouched |= e == touched;
+
+            if (touched != null && !inTouched)
+                return name + " is covered by " + (names.TryGetValue(touched, out string cover) ? cover : touched.GetType().Name) + ": no tap";
+            if (touched is Button button)
+                button.SendClicked();
+            else if (touched is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer tap)
+                tap.SendTapped(view);
+            else
+                return name + " takes no tap";
+            return null;
         }
 
         /// <summary>
