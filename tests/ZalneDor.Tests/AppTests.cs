@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Threading;
-using DorviLix.PCL.Notes;
 using Xunit;
 
 namespace ZalneDor.Tests
@@ -15,15 +14,12 @@ namespace ZalneDor.Tests
         const string Toggled = "#FF00CCCC";
 
         /// <summary>
-        /// The letter of the note on a treble stave, read from the note glyph before the closing
-        /// characters of the stave label.
+        /// The letter of the note on the treble stave label, once a note is shown.
         /// </summary>
         static string NoteOnTrebleStave(RunningApp app)
         {
             string screen = app.WaitUntil(s => RunningApp.Line(s, "Label ui_stave: ").Length > 3, 10, "a note on the stave");
-            string stave = RunningApp.Line(screen, "Label ui_stave: ");
-            int position = stave[stave.Length - 3] - 'A';
-            return Clef.GetClef(Clefs.Treble).GetNoteAtPositionIndex(position).BaseNote.ToString();
+            return StaveShooterTests.TrebleLetter(RunningApp.Line(screen, "Label ui_stave: "));
         }
 
         /// <summary>
@@ -37,11 +33,6 @@ namespace ZalneDor.Tests
         static string WaitForPhrases(RunningApp app)
         {
             return app.WaitUntil(s => RunningApp.ButtonText(s, "ui_rhythm1").Length > 0, 10, "the phrases");
-        }
-
-        static string OtherLetter(string letter)
-        {
-            return letter == "C" ? "D" : "C";
         }
 
         static void StartStaveRound(RunningApp app, string playButton)
@@ -154,7 +145,7 @@ namespace ZalneDor.Tests
                 Assert.Contains("Label ui_countdowntext: GO", app.WaitFor("GO"));
 
                 string right = NoteOnTrebleStave(app);
-                string wrong = OtherLetter(right);
+                string wrong = StaveShooterTests.OtherLetter(right);
                 app.Tap(wrong);
                 screen = app.Screen;
 
@@ -182,7 +173,7 @@ namespace ZalneDor.Tests
 
                 for (int lives = 2; lives >= 0; lives--)
                 {
-                    app.Tap(OtherLetter(NoteOnTrebleStave(app)));
+                    app.Tap(StaveShooterTests.OtherLetter(NoteOnTrebleStave(app)));
                     Assert.Contains("Label ui_lives: " + lives, app.Screen);
                     if (lives > 0)
                         WaitForNextQuestion(app);

@@ -33,16 +33,21 @@ namespace ZalneDor.Tests
         }
 
         /// <summary>
-        /// The letter of the note on a treble stave, read from the note glyph before the closing
-        /// characters.
+        /// The letter of the note on a treble stave string, read from the note glyph before the
+        /// closing characters.
         /// </summary>
-        string NoteOnStave()
+        internal static string TrebleLetter(string staveString)
         {
-            int position = stave[stave.Length - 3] - 'A';
+            int position = staveString[staveString.Length - 3] - 'A';
             return Clef.GetClef(Clefs.Treble).GetNoteAtPositionIndex(position).BaseNote.ToString();
         }
 
-        static string OtherLetter(string letter)
+        string NoteOnStave()
+        {
+            return TrebleLetter(stave);
+        }
+
+        internal static string OtherLetter(string letter)
         {
             return letter == "C" ? "D" : "C";
         }
