@@ -349,9 +349,12 @@ namespace ZalneDorForms
 		{
 			base.OnDisappearing();
 			// Setting killGame first makes the countdown and feedback timers that are still
-			// pending stop at their next tick.
+			// pending stop at their next tick, and a phrase timer that fires later is ignored.
 			killGame = true;
 			soundEffects.Kill();
+			// The handlers are detached so a later game's playback does not reach this page.
+			audioUtility.Loaded -= AudioUtility_Loaded;
+			audioUtility.PlaybackFinished -= AudioUtility_PlaybackFinished;
 			audioUtility.Kill();
 			rhythmmatch.Dispose();
 			// The page is removed from the navigation stack, so it is not reused after its game is
@@ -635,9 +638,9 @@ namespace ZalneDorForms
 
 		void Timer_TimerElapsed(string s, int i)
 		{
-			// Stale timers are dropped here. Only the timer created for the phrase still on screen
-			// may report expiry.
-			if (i != timeToken)
+			// Stale timers, and any timer after the page has gone, are dropped here. Only the timer
+			// created for the phrase still on screen may report expiry.
+			if (killGame || i != timeToken)
 				return;
 
 			phraseTimer?.Stop();

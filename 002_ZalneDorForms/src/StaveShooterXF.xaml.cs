@@ -390,8 +390,8 @@ namespace ZalneDorForms
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
-            // This flag stops the countdown and feedback timers, and StartFeedback, from acting
-            // after the page has gone.
+            // This flag stops the countdown, feedback and note timers, and StartFeedback, from
+            // acting after the page has gone.
             killGame = true;
             
             soundEffects.Kill();
@@ -654,11 +654,11 @@ namespace ZalneDorForms
         /// <summary>
         /// A timer started for an earlier note holds an older token, because NoteProcessedHandler
         /// increments timeToken after each answer. Such a timer is ignored here, so only the
-        /// current note's timer can expire it.
+        /// current note's timer can expire it. After the page has gone, no timer expires its game.
         /// </summary>
         private void Timer_TimerElapsed(String s, int i)
         {
-            if (i != this.timeToken)
+            if (killGame || i != this.timeToken)
             {
                 return;
             }

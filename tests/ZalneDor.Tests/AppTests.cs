@@ -1,3 +1,5 @@
+using System;
+using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using Xunit;
@@ -273,6 +275,23 @@ namespace ZalneDor.Tests
                 int played = app.Output.Split('\u266a').Length;
                 Thread.Sleep(1500);
                 Assert.Equal(played, app.Output.Split('\u266a').Length);
+
+                // A game left during its first note does not time out in the next one.
+                app.Tap("ui_challengeButton");
+                app.WaitFor("== STAVE SHOOTER ==");
+                app.Tap("START");
+                NoteOnTrebleStave(app);
+                app.Phone.Back();
+                var left = Stopwatch.StartNew();
+                app.Tap("ui_challengeButton");
+                app.WaitFor("== STAVE SHOOTER ==");
+                app.Tap("START");
+                string note = NoteOnTrebleStave(app);
+                // The left game's note timer has run out by now.
+                Thread.Sleep(Math.Max(0, 7000 - (int)left.ElapsedMilliseconds));
+                Assert.DoesNotContain("ens_incorrect.wav", app.Output);
+                app.Tap(note);
+                Assert.Contains("Label ui_lives: 3", app.Screen);
                 Assert.Null(app.Phone.Crash);
             }
         }
