@@ -377,8 +377,8 @@ namespace ZalneDorForms
         }
 
         /// <summary>
-        /// Leaving the page ends the game for good: killGame stops pending countdown and feedback
-        /// timers, and the page takes itself off the navigation stack.
+        /// Leaving the page ends the game for good: killGame stops pending countdown, feedback and
+        /// note timers, and the page takes itself off the navigation stack.
         /// </summary>
         protected override void OnDisappearing()
         {
@@ -656,10 +656,11 @@ namespace ZalneDorForms
         /// Timer callbacks carry the token that was current when the timer was made;
         /// NoteProcessedHandler bumps timeToken on every answer, so a callback from a note already
         /// answered sees a stale token and is dropped instead of costing a life for the next note.
+        /// After the page has gone, no callback expires its game.
         /// </summary>
         private void Timer_TimerElapsed(string s, int i)
         {
-            if (i != timeToken)
+            if (killGame || i != timeToken)
             {
                 return;
             }

@@ -17,6 +17,7 @@ namespace ZalneDorForms
             colours.Add(ThemeColour.Highlight, Color.FromHex("#FF00CCCC"));
             // Leading 66 is alpha, so buttons are partly transparent.
             colours.Add(ThemeColour.Button, Color.FromHex("#66008080"));
+            colours.Add(ThemeColour.Theme, Color.FromHex("#FF008080"));
         }
 
         public static Color GetColour(ThemeColour colourName)

@@ -92,6 +92,7 @@ namespace ZalneDor.Tests
                 Assert.DoesNotContain("ui_clefTreble", screen);
                 Assert.Contains("Button ui_practiceButton: Practice [#FF008080]\n", screen.Replace("\r", ""));
                 Assert.Contains("Button ui_challengeButton: Challenge [#FF008080]\n", screen.Replace("\r", ""));
+                Assert.Equal("#FF008080", ZalneDorForms.ThemeUtility.GetColour(ZalneDorForms.ThemeColour.Theme).ToHex());
             }
         }
 
@@ -127,8 +128,9 @@ namespace ZalneDor.Tests
                 Assert.Contains("Label htpLvlText3: Expert: adds semiquavers", screen);
                 Assert.Contains("Button ui_closebutton: Close", screen);
 
+                // Close fades the panel out before it hides it.
                 app.Tap("ui_closebutton");
-                Assert.DoesNotContain("htpText", app.Screen);
+                app.WaitUntil(s => !s.Contains("htpText"), 2, "the panel to close");
 
                 app.Tap("ssButton", "howToPlayButton");
                 Assert.Contains("Label htpText1: A note appears on the stave", app.Screen);

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using DorviLix.PCL.Audio;
 using DorviLix.PCL.Notes;
@@ -31,7 +32,33 @@ namespace ZalneDor.Tests
             Assert.Equal(4, NoteUtility.SemitoneDifference(new Note("C4"), new Note("E4")));
             Assert.Equal(-12, NoteUtility.SemitoneDifference(new Note("A4"), new Note("A3")));
             Assert.Equal(0, NoteUtility.SemitoneDifference(new Note("F4S"), new Note("G4L")));
+            Assert.Equal(4, NoteUtility.OLDSemitoneDifference(new Note("C4"), new Note("E4")));
+            Assert.Equal(-9, NoteUtility.OLDSemitoneDifference(new Note("A4"), new Note("C4")));
             Assert.Equal(523.25, SignalGenerator.CalculateHertzFrequency(new Note("C5")), 2);
+        }
+
+        [Fact]
+        public void SemitoneStepsFromSharpsAndFlatsThatChangeLetterKeepThePitch()
+        {
+            var bSharp = new Note("B4S");
+            bSharp.ChangeNoteBySemitones(1);
+            Assert.Equal("D5L", bSharp.GetDataString(false));
+
+            var eSharp = new Note("E4S");
+            eSharp.ChangeNoteBySemitones(-1);
+            Assert.Equal("E4", eSharp.GetDataString(false));
+
+            var cFlat = new Note("C4L");
+            cFlat.ChangeNoteBySemitones(1);
+            Assert.Equal("C4", cFlat.GetDataString(false));
+        }
+
+        [Fact]
+        public void SeparatelyMadeNotesAreEqualAndHashAlike()
+        {
+            Assert.True(new Note("C4S").Equals(new Note("C4S")));
+            Assert.True(new HashSet<Note> { new Note("C4S") }.Contains(new Note("C4S")));
+            Assert.False(new Note("C4S").Equals(new Note("D4L")));
         }
 
         [Fact]

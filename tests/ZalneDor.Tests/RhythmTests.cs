@@ -37,6 +37,19 @@ namespace ZalneDor.Tests
             Assert.Equal(0, new BeatSet("B4", "f").Complexity);
         }
 
+        [Fact]
+        public void NotesAndGroupsKeepTheirLengthWhenWrittenOrSwapped()
+        {
+            Assert.Equal("B6,C4", new RhythmNote("B6,C4").GetDatastring());
+            Assert.Equal("R2", new RhythmNote("R2").GetDatastring());
+
+            // A two-beat group in its display form, as at the start of a four-beat bar, is
+            // swapped for another two-beat group.
+            var factory = new BeatFactory();
+            var twoBeatForms = factory.ConstructBeatList().Where(b => b.LengthInBeats == 2).Select(b => b.DisplayForm);
+            Assert.Contains(factory.Replace("d"), twoBeatForms);
+        }
+
         [Theory]
         [InlineData("44", 4)]
         [InlineData("68", 3)]

@@ -61,6 +61,23 @@ namespace ZalneDor.Tests
             // Basic and Intermediate each open with C major; Expert adds key changes of its own.
             Assert.True(events.OfType<KeyChange>().Count() > 3);
             Assert.Contains(events.OfType<NoteChange>().Skip(10), n => n.NewNote.ActiveAccidental != Accidental.None);
+
+            // With 25 notes only three are left for Expert; they still open with a key.
+            var shortEvents = AllEvents(new Stave(Settings(DifficultyLevel.Basic, Clefs.Treble), 25, false));
+            Assert.Equal(25, shortEvents.OfType<NoteChange>().Count());
+            Assert.Equal(3, shortEvents.OfType<KeyChange>().Count());
+        }
+
+        [Fact]
+        public void FlatKeysAreRootedOnTheirFlatNote()
+        {
+            var roots = new Dictionary<int, string> { { -1, "F" }, { -2, "BL" }, { -3, "EL" }, { -4, "AL" }, { -5, "DL" }, { -6, "GL" } };
+            var flatKeys = Enumerable.Range(0, 5)
+                .SelectMany(i => AllEvents(new Stave(Settings(DifficultyLevel.Expert, Clefs.Treble), 60, true)))
+                .OfType<KeyChange>().Select(k => k.NewKey).Where(k => k.KeyPosition < 0).ToList();
+
+            Assert.NotEmpty(flatKeys);
+            Assert.All(flatKeys, k => Assert.Equal(roots[k.KeyPosition], k.KeyNote));
         }
 
         [Fact]

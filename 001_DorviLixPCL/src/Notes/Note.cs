@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -336,7 +337,7 @@ namespace DorviLix.PCL.Notes
             char temp = this.BaseNote;
 
             // A sharp is respelled as the flat of the next stave letter before walking, because
-            // the list holds only flats.
+            // the list holds only flats; E sharp and B sharp are the naturals F and C.
             if (this._activeAccidental == Accidental.Flat)
             {
                 temp = char.ToLower(temp);
@@ -346,15 +347,17 @@ namespace DorviLix.PCL.Notes
                 var n = new Note(_dataString);
              
                 n = NoteUtility.ShiftNoteUpByStavePosition(n, 1);
-                temp = char.ToLower(n.BaseNote);
+                temp = (n.BaseNote == 'C' || n.BaseNote == 'F') ? n.BaseNote : char.ToLower(n.BaseNote);
                 this._octave = n.Octave;
             }
 
 
             // C flat and F flat are not in the list. 'C' - 1 is 'B' and 'F' - 1 is 'E', their
-            // natural equivalents.
+            // natural equivalents; C flat's B is in the octave below.
             if (temp == 'c' || temp == 'f')
             {
+                if (temp == 'c')
+                    this._octave -= 1;
                 temp = (char)((char.ToUpper(temp)) - 1);
                
             }
@@ -594,7 +597,7 @@ namespace DorviLix.PCL.Notes
                    _dataString == note._dataString &&
                    _octave == note._octave &&
                    _position == note._position &&
-                   EqualityComparer<string[]>.Default.Equals(chromaticList, note.chromaticList) &&
+                   StructuralComparisons.StructuralEqualityComparer.Equals(chromaticList, note.chromaticList) &&
                    ActiveAccidental == note.ActiveAccidental &&
                    BaseNote == note.BaseNote &&
                    Octave == note.Octave &&
@@ -609,7 +612,7 @@ namespace DorviLix.PCL.Notes
             hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(_dataString);
             hashCode = hashCode * -1521134295 + _octave.GetHashCode();
             hashCode = hashCode * -1521134295 + _position.GetHashCode();
-            hashCode = hashCode * -1521134295 + EqualityComparer<string[]>.Default.GetHashCode(chromaticList);
+            hashCode = hashCode * -1521134295 + StructuralComparisons.StructuralEqualityComparer.GetHashCode(chromaticList);
             hashCode = hashCode * -1521134295 + ActiveAccidental.GetHashCode();
             hashCode = hashCode * -1521134295 + BaseNote.GetHashCode();
             hashCode = hashCode * -1521134295 + Octave.GetHashCode();

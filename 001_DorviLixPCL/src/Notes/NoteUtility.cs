@@ -93,9 +93,9 @@ namespace DorviLix.PCL.Notes
 			{
 				return diff;	//0, which is still equivalent to saying they are the same.
 			}
-			else if ((a.Octave < b.Octave) || (a.Octave == b.Octave && a.BaseNote < b.BaseNote))
+			else if (NoteUtility.IsNoteLessThan(a, b))
 			{
-				while (Note.AreEqual(a, b, true, true))
+				while (!Note.AreEqual(a, b, true, true))
 				{
 					diff--;
 					b.ChangeNoteBySemitones(-1, Accidental.Flat);
@@ -103,7 +103,7 @@ namespace DorviLix.PCL.Notes
 			}
 			else
 			{
-				while (Note.AreEqual(a, b, true, true))
+				while (!Note.AreEqual(a, b, true, true))
 				{
 					diff++;
 					b.ChangeNoteBySemitones(1, Accidental.Flat);

@@ -64,11 +64,11 @@ namespace DorviLix.PCL.Notes
 				List<KeySignature> keySignatures = GetListOfKeySignatures (7);
 
 				// Key changes go after the first clef, then every 6 events; each insert shifts
-				// later events, so the spacing counts inserted keys too. Short lists can get none,
-				// leaving no key event and a failing Find below.
+				// later events, so the spacing counts inserted keys too. The first key goes in
+				// however short the list, so the Find below always finds a key.
 				int index = staveEvents.IndexOf (staveEvents.Find (x => x.Type == StaveEventType.Clef)) + 1;	//skip clef
 				int keyCounter = 0;
-				while (index < (staveEvents.Count - 6) && keyCounter < keySignatures.Count)
+				while ((index < (staveEvents.Count - 6) || keyCounter == 0) && keyCounter < keySignatures.Count)
 				{
 					staveEvents.Insert (index, new KeyChange (keySignatures [keyCounter]));
 					index += 6;
@@ -302,9 +302,9 @@ namespace DorviLix.PCL.Notes
 				}
 				else if (i < 0)
 				{
-					// Each negative step falls a fourth (5 semitones); the root is respelled to a
+					// Each negative step rises a fourth (5 semitones); the root is respelled to a
 					// flat or natural.
-					int jumpAmount = 5 * i;
+					int jumpAmount = -5 * i;
 					n.ChangeNoteBySemitones(jumpAmount, Accidental.Flat);
 
 					if (n.ActiveAccidental == Accidental.Sharp)

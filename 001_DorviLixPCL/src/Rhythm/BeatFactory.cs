@@ -101,7 +101,7 @@ namespace DorviLix.PCL.Rhythm
         {
             List<BeatSet> available;
 
-            if (_beatSet.Any(x=>x.AlternateForm == stringToReplace 
+            if (_beatSet.Any(x=>(x.AlternateForm == stringToReplace || x.DisplayForm == stringToReplace)
                                 && x.LengthInBeats == 2))
                 available = Utils<BeatSet>.ShuffleList(_beatSet.Where(x=>x.LengthInBeats==2).ToList(), -1);
             else

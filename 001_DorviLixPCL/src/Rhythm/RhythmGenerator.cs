@@ -112,8 +112,8 @@ namespace DorviLix.PCL.Rhythm
             KeyFlavour kf = KeyFlavour.Major;
             Scale scale = new Scale(basenote.GetDataString(false), kf, -20);
 
-            NewTimeSignature();
-            NewTempo();
+            NewTimeSignature(rand);
+            NewTempo(rand);
 
             List<Bar> bars = factory.NewRhythmList(barcount, difficultyLevel, _timesignature, rand);
 
@@ -136,10 +136,8 @@ namespace DorviLix.PCL.Rhythm
         /// Basic always uses 4/4; the intermediate level draws from 4/4 and 3/4; Expert also allows
         /// 6/8 and 5/4.
         /// </summary>
-        void NewTimeSignature()
+        void NewTimeSignature(Random rand)
         {
-            Random rand = new Random();
-
             if (difficultyLevel == DifficultyLevel.Basic )
             {
                 _timesignature = _timesigs[0];
@@ -164,9 +162,8 @@ namespace DorviLix.PCL.Rhythm
         /// <summary>
         /// Tempo is 60 plus a multiple of 4 from 0 to 13, giving 60 to 112 in steps of 4.
         /// </summary>
-        void NewTempo()
+        void NewTempo(Random rand)
         {
-            Random rand = new Random();
             _tempo = (60 + (rand.Next(0, 14)) * 4);
         }
     }

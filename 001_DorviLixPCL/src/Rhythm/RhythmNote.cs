@@ -136,10 +136,11 @@ namespace DorviLix.PCL.Rhythm
         {
             string result = IsRest ? "R" : "B";
 
-            result += (1 / Length).ToString();
+            result += (Length * 4).ToString();
 
 
-            if (PitchNote != null)
+            // Compared as object: Note's != holds null != null to be true.
+            if ((object)PitchNote != null)
                 result += String.Format(",{0}", PitchNote.GetDataString(false));
             return result;
         }

@@ -37,5 +37,12 @@ namespace Android.Content.Res
         public long StartOffset { get; private set; }
 
         public long Length { get; private set; }
+
+        /// <summary>
+        /// The stand-in holds no open handle, so there is nothing to release.
+        /// </summary>
+        public void Close()
+        {
+        }
     }
 }

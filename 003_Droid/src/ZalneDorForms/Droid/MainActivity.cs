@@ -307,15 +307,19 @@ namespace ZalneDorForms.Droid
             Android.Content.Res.AssetManager assets = Android.App.Application.Context.Assets;
 
             // Assets must be stored uncompressed for OpenFd; the offset and length select the file
-            // inside the package.
+            // inside the package. Each descriptor is closed once its player has taken it.
             var fd = assets.OpenFd("ens_high_countdown.wav");
             highPing.SetDataSource(fd.FileDescriptor, fd.StartOffset, fd.Length);
+            fd.Close();
             var fd2 = assets.OpenFd("ens_low_countdown.wav");
             lowPing.SetDataSource(fd2.FileDescriptor, fd2.StartOffset, fd2.Length);
+            fd2.Close();
             var fd3 = assets.OpenFd("ens_incorrect.wav");
             incorrect.SetDataSource(fd3.FileDescriptor, fd3.StartOffset, fd3.Length);
+            fd3.Close();
             var fd4 = assets.OpenFd("ens_gameover.wav");
             gameOver.SetDataSource(fd4.FileDescriptor, fd4.StartOffset, fd4.Length);
+            fd4.Close();
             highPing.Prepare();
             lowPing.Prepare();
             incorrect.Prepare();
