@@ -117,7 +117,7 @@ namespace ZalneDorForms
 
             // Sound is off by default. The saved choice is read after InitialiseGame because
             // SetSound also pushes it into staveshooter, which must exist by then.
-            isSoundEnabled = AppSettings.GetValueOrDefault<Boolean>("SOUNDEFFECTS", false);
+            isSoundEnabled = AppSettings.GetValueOrDefault<Boolean>(KEYS.SOUND_KEY, false);
             SetSound(isSoundEnabled);
         }
 
@@ -518,7 +518,7 @@ namespace ZalneDorForms
         }
 
         /// <summary>
-        /// Persists the choice under "SOUNDEFFECTS" and records the state in the button's
+        /// Persists the choice under KEYS.SOUND_KEY and records the state in the button's
         /// CommandParameter as "y" or "n", which SoundToggle_Clicked reads back to flip it.
         /// </summary>
         private void SetSound(bool isOn)
@@ -527,7 +527,7 @@ namespace ZalneDorForms
             {
                 soundButton.Text = "Sound is ON";
                 soundButton.BackgroundColor = colours[ThemeColour.Highlight];
-                AppSettings.AddOrUpdateValue("SOUNDEFFECTS", true);
+                AppSettings.AddOrUpdateValue(KEYS.SOUND_KEY, true);
 
                 staveshooter?.SetSound(true);
 
@@ -539,7 +539,7 @@ namespace ZalneDorForms
             {
                 soundButton.Text = "Sound is OFF";
                 soundButton.BackgroundColor = colours[ThemeColour.Button];
-                AppSettings.AddOrUpdateValue("SOUNDEFFECTS", false);
+                AppSettings.AddOrUpdateValue(KEYS.SOUND_KEY, false);
 
                 staveshooter?.SetSound(false);
 

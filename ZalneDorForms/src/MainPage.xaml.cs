@@ -143,7 +143,7 @@ namespace ZalneDorForms
         private void LoadSettings()
         {
             //load stave shooter clef toggles
-            string clefSettings = AppSettings.GetValueOrDefault("STAVECLEFS", "");
+            string clefSettings = AppSettings.GetValueOrDefault(KEYS.STAVE_CLEFS, "");
 
             // These letters must match the ones InitialiseStaveShooterSettings writes. Tenor uses
             // "N" because "T" already means treble.
@@ -158,7 +158,7 @@ namespace ZalneDorForms
 
             // When nothing has been saved yet, this reads 0, the value the first difficulty button
             // stands for.
-            currentDifficulty = (DorviLix.PCL.Core.DifficultyLevel)AppSettings.GetValueOrDefault("STAVEDIFFICULTY", 0);
+            currentDifficulty = (DorviLix.PCL.Core.DifficultyLevel)AppSettings.GetValueOrDefault(KEYS.STAVE_DIFFICULTY, 0);
 
             if (currentDifficulty == DorviLix.PCL.Core.DifficultyLevel.Basic)
                 DiffButton_Clicked(ui_diff1, null);
@@ -183,7 +183,7 @@ namespace ZalneDorForms
 
             // Rhythm Match saves its difficulty under the same key as Stave Shooter, so both games
             // share one remembered level. Clefs are not saved here.
-            AppSettings.AddOrUpdateValue("STAVEDIFFICULTY", (int)currentDifficulty);
+            AppSettings.AddOrUpdateValue(KEYS.STAVE_DIFFICULTY, (int)currentDifficulty);
 
             return settings;
 
@@ -211,8 +211,8 @@ namespace ZalneDorForms
 
             // The clef string lists the chosen clefs in a fixed order, for example treble and alto
             // give "TA". No clef gives "".
-            AppSettings.AddOrUpdateValue("STAVEDIFFICULTY", (int)currentDifficulty);
-            AppSettings.AddOrUpdateValue("STAVECLEFS", clefSettings);
+            AppSettings.AddOrUpdateValue(KEYS.STAVE_DIFFICULTY, (int)currentDifficulty);
+            AppSettings.AddOrUpdateValue(KEYS.STAVE_CLEFS, clefSettings);
 
             return settings;
         }

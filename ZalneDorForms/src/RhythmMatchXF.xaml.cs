@@ -103,9 +103,9 @@ namespace ZalneDorForms
 			// setting. The colours must be built before it too, because SetSound reads them.
 			InitialiseGame(settings);
 
-			// The sound-effects setting persists under "SOUNDEFFECTS" and starts as off when
+			// The sound-effects setting persists under KEYS.SOUND_KEY and starts as off when
 			// nothing is stored.
-			isSoundEnabled = AppSettings.GetValueOrDefault("SOUNDEFFECTS", false);
+			isSoundEnabled = AppSettings.GetValueOrDefault(KEYS.SOUND_KEY, false);
 			SetSound(isSoundEnabled);
 		}
 
@@ -495,7 +495,7 @@ namespace ZalneDorForms
 
 				rhythmmatch?.SetSound(true);
 
-				AppSettings.AddOrUpdateValue("SOUNDEFFECTS", true);
+				AppSettings.AddOrUpdateValue(KEYS.SOUND_KEY, true);
 				isSoundEnabled = true;
 				// CommandParameter records the current state as "y" or "n"; SoundToggle_Clicked
 				// reads it to choose the opposite.
@@ -505,7 +505,7 @@ namespace ZalneDorForms
 			{
 				soundButton.Text = "Sound is OFF";
 				soundButton.BackgroundColor = colours[ThemeColour.Button];
-				AppSettings.AddOrUpdateValue("SOUNDEFFECTS", false);
+				AppSettings.AddOrUpdateValue(KEYS.SOUND_KEY, false);
 				rhythmmatch?.SetSound(false);
 				isSoundEnabled = false;
 				soundButton.CommandParameter = "n";

@@ -115,7 +115,7 @@ namespace ZalneDorForms
             InitialiseGame(settings);
 
             //Read the settings for whether sound is enabled or not
-            isSoundEnabled = AppSettings.GetValueOrDefault("SOUNDEFFECTS", false);
+            isSoundEnabled = AppSettings.GetValueOrDefault(KEYS.SOUND_KEY, false);
             SetSound(isSoundEnabled);
         }
 
@@ -531,7 +531,7 @@ namespace ZalneDorForms
 
                 this.soundButton.BackgroundColor = colours[ThemeColour.Highlight];
 
-                AppSettings.AddOrUpdateValue("SOUNDEFFECTS", true);
+                AppSettings.AddOrUpdateValue(KEYS.SOUND_KEY, true);
 
                 // staveshooter can be null only before InitialiseGame has run.
                 this.staveshooter?.SetSound(true);
@@ -543,7 +543,7 @@ namespace ZalneDorForms
                 this.soundButton.Text = "Sound is OFF";
                 this.soundButton.BackgroundColor = colours[ThemeColour.Button];
 
-                AppSettings.AddOrUpdateValue("SOUNDEFFECTS", false);
+                AppSettings.AddOrUpdateValue(KEYS.SOUND_KEY, false);
                 this.staveshooter?.SetSound(false);
                 this.isSoundEnabled = false;
                 this.soundButton.CommandParameter = "n";
