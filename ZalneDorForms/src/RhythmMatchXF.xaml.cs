@@ -621,7 +621,7 @@ namespace ZalneDorForms
 			translationDestinationLeft = 20;
 			translationDestinationRight = -20;
 
-			if (Device.RuntimePlatform == "iOS")
+			if (Device.RuntimePlatform == Device.iOS)
 			{
 				anim_left.Scale = 1;
 				anim_right.Scale = 1;

@@ -19,11 +19,11 @@ namespace ZalneDorForms
         public Note SelectedNote { get; private set; }
 
         /// <summary>
-        /// The alpha byte comes first in the hex, so the idle colour is partly transparent. The
-        /// highlight is fully opaque.
+        /// The idle colour is the theme's partly transparent Button colour. The highlight is fully
+        /// opaque.
         /// </summary>
-        private Color buttonColor = Color.FromHex("#66008080");
-        private Color buttonHighlightColor = Color.FromHex("#FF00CCCC");
+        private Color buttonColor = ThemeUtility.GetColour(ThemeColour.Button);
+        private Color buttonHighlightColor = ThemeUtility.GetColour(ThemeColour.Highlight);
 
         public StaveInputController()
         {
