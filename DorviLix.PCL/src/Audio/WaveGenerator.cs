@@ -53,15 +53,15 @@ namespace DorviLix.PCL.Audio
 
             int sampleLength = CalculateSampleLength((int)duration, tempo);
 
-            List<byte> __8bitList = new List<byte>();
-            List<short> __16bitList = new List<short>();
+            List<byte> samples8Bit = new List<byte>();
+            List<short> samples16Bit = new List<short>();
             if (is8Bit)
             {
-                __8bitList = new List<byte>(sampleLength);
+                samples8Bit = new List<byte>(sampleLength);
             }
             else
             {
-                __16bitList = new List<short>(sampleLength);
+                samples16Bit = new List<short>(sampleLength);
             } 
 
             int thisDuration;
@@ -79,15 +79,15 @@ namespace DorviLix.PCL.Audio
             if (is8Bit)
             {
                 // Start tone
-                __8bitList.AddRange(CreateSound8(new Note("G5"), 512));
+                samples8Bit.AddRange(CreateSound8(new Note("G5"), 512));
                 // The 512-sample click is padded to a full beat, so each beat must be at least 512
                 // samples long.
-                __8bitList.AddRange(CreateSilence8(thisDuration - 512));
+                samples8Bit.AddRange(CreateSilence8(thisDuration - 512));
             } else
             {
                 // Start tone
-                __16bitList.AddRange(CreateSound16(new Note("G5"), 512));
-                __16bitList.AddRange(CreateSilence16(thisDuration - 512));
+                samples16Bit.AddRange(CreateSound16(new Note("G5"), 512));
+                samples16Bit.AddRange(CreateSilence16(thisDuration - 512));
             }
             
             if (is8Bit)
@@ -96,8 +96,8 @@ namespace DorviLix.PCL.Audio
                 // ticks and the count-in fills exactly one bar.
                 for (int i = 0; i < ts.Top - 1; i++)
                 {
-                    __8bitList.AddRange(CreateSound8(new Note("C5"), 512));
-                    __8bitList.AddRange(CreateSilence8(thisDuration - 512));
+                    samples8Bit.AddRange(CreateSound8(new Note("C5"), 512));
+                    samples8Bit.AddRange(CreateSilence8(thisDuration - 512));
                 }
 
                 foreach (Bar thisBar in bars)
@@ -108,25 +108,25 @@ namespace DorviLix.PCL.Audio
                         if (rhNote.IsRest)
                         {
                             // Rest add silence.
-                            __8bitList.AddRange(CreateSilence8(thisDuration));
+                            samples8Bit.AddRange(CreateSilence8(thisDuration));
                         } 
                         else
                         {
-                            __8bitList.AddRange(CreateSound8(rhNote.PitchNote, thisDuration));
+                            samples8Bit.AddRange(CreateSound8(rhNote.PitchNote, thisDuration));
                         }
                     }
                 }
                 // The chunk size is in bytes, so the sample count is multiplied by bytes per
                 // sample (1 here, 2 in the 16-bit branch).
-                data.dwChunkSize = (uint)(__8bitList.Count * (format.wBitsPerSample / 8));
-                ((WaveDataChunk8)data).dataList = __8bitList;
+                data.dwChunkSize = (uint)(samples8Bit.Count * (format.wBitsPerSample / 8));
+                ((WaveDataChunk8)data).dataList = samples8Bit;
             }
             else
             {
                 for (int i = 0; i < ts.Top - 1; i++)
                 {
-                    __16bitList.AddRange(CreateSound16(new Note("C5"), 512));
-                    __16bitList.AddRange(CreateSilence16(thisDuration - 512));
+                    samples16Bit.AddRange(CreateSound16(new Note("C5"), 512));
+                    samples16Bit.AddRange(CreateSilence16(thisDuration - 512));
                 }
 
                 foreach (Bar thisBar in bars)
@@ -137,16 +137,16 @@ namespace DorviLix.PCL.Audio
                         if (rhNote.IsRest)
                         {
                             // Rest add silence.
-                            __16bitList.AddRange(CreateSilence16(thisDuration));
+                            samples16Bit.AddRange(CreateSilence16(thisDuration));
                         } 
                         else
                         {
-                            __16bitList.AddRange(CreateSound16(rhNote.PitchNote, thisDuration));
+                            samples16Bit.AddRange(CreateSound16(rhNote.PitchNote, thisDuration));
                         }
                     }
                 }
-                data.dwChunkSize = (uint)(__16bitList.Count * (format.wBitsPerSample / 8));
-                ((WaveDataChunk16)data).dataList = __16bitList;
+                data.dwChunkSize = (uint)(samples16Bit.Count * (format.wBitsPerSample / 8));
+                ((WaveDataChunk16)data).dataList = samples16Bit;
             }
         }
 
@@ -157,7 +157,7 @@ namespace DorviLix.PCL.Audio
         /// </summary>
         private int CalculateSampleLength(double noteLength, int tempo)
         {
-            return (int)(((int)(44100 * (60.0 / tempo))) * noteLength);
+            return (int)(((int)(SignalGenerator.SampleRate * (60.0 / tempo))) * noteLength);
         }
 
         private List<byte> CreateSilence8(int length)
@@ -172,9 +172,9 @@ namespace DorviLix.PCL.Audio
         /// </summary>
         private List<byte> CreateSound8(Note tone, int length)
         {
-            List<byte> _8bitList = new List<byte>(length);
+            List<byte> samples = new List<byte>(length);
             double Hz = SignalGenerator.CalculateHertzFrequency(tone);
-            double tSin = (Math.PI * 2) * Hz / 44100;
+            double tSin = (Math.PI * 2) * Hz / SignalGenerator.SampleRate;
             int time = 0;
 
             byte dataVal = 0;
@@ -184,22 +184,22 @@ namespace DorviLix.PCL.Audio
                 dataVal = i;
                 // The amplitude stays at or below 126, so the value stays within 1..253 and
                 // Convert.ToByte never overflows.
-                _8bitList.Add(Convert.ToByte(mid + dataVal * Math.Sin(tSin * time)));
+                samples.Add(Convert.ToByte(mid + dataVal * Math.Sin(tSin * time)));
                 time++;
             }
 
             double remaining = length - 127;
             for (double i = 0; i < remaining; i++)
             {
-                _8bitList.Add(Convert.ToByte(mid + dataVal * Math.Sin(tSin * time)));
+                samples.Add(Convert.ToByte(mid + dataVal * Math.Sin(tSin * time)));
                 // The amplitude is updated after the sample is added, so the first fade-out sample
                 // still uses the attack's last amplitude of 126.
                 dataVal = (byte)(mid * (1 - (i / remaining)));
                 time++;
             }
-            _8bitList.AddRange(CreateSilence8(128));
+            samples.AddRange(CreateSilence8(128));
 
-            return _8bitList;
+            return samples;
         }
 #endregion
 #region Generating 16 Bit PCM
@@ -217,29 +217,29 @@ namespace DorviLix.PCL.Audio
         /// </summary>
         private List<short> CreateSound16(Note tone, int length)
         {
-            List<short> _16bitList = new List<short>(length);
+            List<short> samples = new List<short>(length);
             double Hz = SignalGenerator.CalculateHertzFrequency(tone);
-            double tSin = (Math.PI * 2) * Hz / 44100;
+            double tSin = (Math.PI * 2) * Hz / SignalGenerator.SampleRate;
             int time = 0;
 
             short dataVal = 0;
             for (double i = 0; i < 127; i++)
             {
                 dataVal = (short)(32600 * (i / 127));
-                _16bitList.Add((short)(dataVal * Math.Sin(tSin * time)));
+                samples.Add((short)(dataVal * Math.Sin(tSin * time)));
                 time++;
             }
 
             double remaining = length - 127;
             for (double i = 0; i < remaining; i++)
             {
-                _16bitList.Add((short)(dataVal * Math.Sin(tSin * time)));
+                samples.Add((short)(dataVal * Math.Sin(tSin * time)));
                 dataVal = (short)(32600 * (1 - (i / remaining)));
                 time++;
             }
-            _16bitList.AddRange(CreateSilence16(128));
+            samples.AddRange(CreateSilence16(128));
 
-            return _16bitList;
+            return samples;
         }
 #endregion
     }
