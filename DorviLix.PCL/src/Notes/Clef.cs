@@ -153,16 +153,16 @@ namespace DorviLix.PCL.Notes
 		/// </summary>
 		public Note Min()
 		{
-			Note firstFirstLineNote = NoteUtility.ShiftNoteDownByStavePosition (new Note (FirstLineNote), 2);
-			Note firstFirstLineNote2 = NoteUtility.ShiftNoteDownByStavePosition(new Note (FirstLineNote), 2);
-			firstFirstLineNote2.ChangeNoteBySemitones(-1, Accidental.Flat);
+			Note firstLowLineNote = NoteUtility.ShiftNoteDownByStavePosition (new Note (FirstLineNote), 2);
+			Note firstLowLineNote2 = NoteUtility.ShiftNoteDownByStavePosition(new Note (FirstLineNote), 2);
+			firstLowLineNote2.ChangeNoteBySemitones(-1, Accidental.Flat);
 
-			if (firstFirstLineNote2.BaseNote == firstFirstLineNote.BaseNote)
+			if (firstLowLineNote2.BaseNote == firstLowLineNote.BaseNote)
 			{
-				return firstFirstLineNote2;
+				return firstLowLineNote2;
 			}
 
-			return firstFirstLineNote;
+			return firstLowLineNote;
 		}
 	}
 }

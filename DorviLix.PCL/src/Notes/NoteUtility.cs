@@ -177,8 +177,8 @@ namespace DorviLix.PCL.Notes
 		}
 
 		/// <summary>
-		/// Same octave is ordered by spelling index, not pitch: ES (index 8) sorts above F (index
-		/// 10)? No, below, since 8 &lt; 10, though both spell the same pitch.
+		/// Same octave is ordered by spelling index, not pitch: ES (index 8) sorts below F (index
+		/// 10), though both spell the same pitch.
 		/// </summary>
 		public static bool IsNoteLessThan(Note a, Note b)
 		{

@@ -39,7 +39,7 @@ namespace DorviLix.PCL.Notes
         }
         private void CreateScale()
         {
-            // chosnen scale formulae
+            // chosen scale formula
             int[] scaleformula;
             switch (ScaleFlavour)
             {
@@ -118,11 +118,11 @@ namespace DorviLix.PCL.Notes
                     // first duplicate group with no natural.
                     foreach (var noteToFix in scaleAttemptTwo.GroupBy(x => x.BaseNote).Where(x => x.Count() > 1))
                     {
-                        var enhrmansToFix = scaleAttemptTwo.Where(x => x.BaseNote == noteToFix.Key && x.ActiveAccidental == Accidental.None);
+                        var enharmonicsToFix = scaleAttemptTwo.Where(x => x.BaseNote == noteToFix.Key && x.ActiveAccidental == Accidental.None);
 
-                        if (enhrmansToFix.Count() < 1)
+                        if (enharmonicsToFix.Count() < 1)
                             break;
-                        enhrmansToFix.First().FlipToEnharmonic();
+                        enharmonicsToFix.First().FlipToEnharmonic();
                     }
 
                     if (scaleAttemptTwo.Select(x => x.BaseNote).Distinct().Count() == 7)

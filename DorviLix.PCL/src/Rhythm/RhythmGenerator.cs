@@ -54,7 +54,7 @@ namespace DorviLix.PCL.Rhythm
         }
 
         /// <summary>
-        /// changes RhythmStringgenerator internal time signature.
+        /// Changes the generator's internal time signature.
         /// </summary>
         public void SetTimeSignature(TimeSignature timesig)
         {
