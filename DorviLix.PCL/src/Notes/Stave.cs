@@ -318,8 +318,7 @@ namespace DorviLix.PCL.Notes
 				{
 					fl = KeyFlavour.Minor;
 				}
-				KeySignature sig = new KeySignature(n, fl, i);
-				keys.Add (sig);
+				keys.Add (new KeySignature(n, fl, i));
 			}
 
 			return keys;

@@ -191,7 +191,7 @@ namespace DorviLix.PCL.Notes
 		{
 			// Clef glyphs are consecutive from 'h' in enum order: Treble h, Bass i, Alto j, Tenor
 			// k.
-			return ((char)((int)'h' + (int)ActiveClef.ClefName)).ToString();
+			return ((char)('h' + (int)ActiveClef.ClefName)).ToString();
 		}
 
 		/// <summary>

@@ -39,7 +39,7 @@ namespace DorviLix.PCL.Rhythm
             int beatCount = ts.Top / (ts.Bottom / 4);
 
             Random rand = new Random();
-            int maxComplexity = ((int)df);
+            int maxComplexity = (int)df;
 
             // The same seed gives the same shuffle, so a bar is reproducible from its seed.
             List<BeatSet> available = Utils<BeatSet>.ShuffleList(_beatSet.Where(x => x.Complexity <= maxComplexity).ToList(), seed);

@@ -109,8 +109,7 @@ namespace DorviLix.PCL.Rhythm
             Note basenote = new Note("A4");
             // Next(-5, 5) excludes the upper bound, so the shift runs from -5 to +4.
             basenote.ChangeNoteBySemitones(rand.Next(-5, 5), Accidental.Flat);
-            KeyFlavour kf = KeyFlavour.Major;
-            Scale scale = new Scale(basenote.GetDataString(false), kf, -20);
+            Scale scale = new Scale(basenote.GetDataString(false), KeyFlavour.Major, -20);
 
             NewTimeSignature(rand);
             NewTempo(rand);
