@@ -14,13 +14,9 @@ using Android.Content;
 using Android.Content.Res;
 using Android.Media;
 using DorviLix.PCL.Audio;
-using ZalneDorForms.Droid;
-using Xamarin.Forms;
 using DorviLix.PCL.Core;
-using Android.App;
 using Android.Graphics.Drawables;
 using Java.Lang;
-using Xamarin.Forms.Platform.Android;
 
 namespace ZalneDorForms.Droid
 {
