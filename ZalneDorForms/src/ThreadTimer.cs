@@ -21,11 +21,11 @@ namespace ZalneDorForms
         }
 
         // Constructor
-        public ThreadTimer(int waitTime, string token, int i)
+        public ThreadTimer(int waitTime, string token, int gameID)
         {
             WaitTime = waitTime;
             noteToken = token;
-            gameID = i;
+            this.gameID = gameID;
         }
 
         // This event will be triggered when the timer elapses
@@ -39,7 +39,7 @@ namespace ZalneDorForms
             TimerElapsed?.Invoke(noteToken, gameID);
         }
 
-        public delegate void Elapsed(string s, int i);
+        public delegate void Elapsed(string token, int gameID);
 
         // Timer properties
         private int _waitTime;
