@@ -33,8 +33,7 @@ namespace DorviLix.PCL.NoteStructures
             var name = id.ToString();
 
             var splitIndex = name.Length - 3;
-            int test;
-            if(int.TryParse(name[splitIndex].ToString(), out test))
+            if(int.TryParse(name[splitIndex].ToString(), out _))
             {
                 return name.Insert(splitIndex, " ");
             }
